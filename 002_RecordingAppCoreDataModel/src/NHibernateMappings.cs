@@ -309,7 +309,7 @@ namespace RecordingApp.Core.DataModel
                 // through the user type.
                 bc.Property(b => b.Status, map =>
                 {
-                    map.Column(c=>c.SqlType("string"));
+                    map.Column(c=>c.SqlType("char(1)"));
                     map.Type<BatchJobStatusType>();
                 });
                 bc.Property(b => b.HighPriority);
@@ -489,7 +489,7 @@ namespace RecordingApp.Core.DataModel
                 // SqlType only shapes generated schema.
                 inv.Property(i => i.Status, map =>
                 {
-                    map.Column(c=>c.SqlType("string"));
+                    map.Column(c=>c.SqlType("char(1)"));
                     map.Type<InvitationStatusType>();
                 });
             });

@@ -29,7 +29,7 @@ namespace Zenlero.Extensions
 
 			if (null == s)
 			{
-				throw new ArgumentNullException("input");
+				throw new ArgumentNullException("s");
 			}
 
 			// An encoding with no preamble, such as a UTF8Encoding constructed with false, adds

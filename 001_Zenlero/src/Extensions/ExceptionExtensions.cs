@@ -86,7 +86,7 @@ namespace Zenlero.Extensions
 					sqlError.Number,
 					sqlError.State,
 					sqlError.LineNumber,
-					!String.IsNullOrEmpty(sqlEx.Procedure) ? ", procedure=" + sqlError.Procedure : null
+					!String.IsNullOrEmpty(sqlError.Procedure) ? ", procedure=" + sqlError.Procedure : null
 				);
 				sb.AppendLine();
 			}

@@ -55,7 +55,7 @@ namespace RecordingApp.Core.DataModel.Entities
                 return false;
 
             // A case-insensitive prefix check, so "image/png" and "Image/JPEG" both match.
-            if (ContentType.StartsWith("image", StringComparison.InvariantCultureIgnoreCase))
+            if (ContentType?.StartsWith("image", StringComparison.InvariantCultureIgnoreCase) == true)
                 return true;
 
             // The fallback compares only the trailing letters, case-insensitively, so "scan.JPEG"

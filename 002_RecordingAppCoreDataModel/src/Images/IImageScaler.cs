@@ -19,7 +19,7 @@ namespace RecordingApp.Core.DataModel.Images
 
 		/// <summary>
 		/// Brush used to fill empty pixels when scaling a bitmap.
-		/// Only relevant in FitAndCut scaling mode when target aspect
+		/// Only relevant in Fit scaling mode when target aspect
 		/// differs from source aspect.
 		/// </summary>
 		Brush FillEmptyPixelsBrush { get; set; }

@@ -26,7 +26,7 @@ namespace RecordingApp.Core.DataModel.Images
         }
 
         /// <summary>
-        /// In Fit mode this brush is meant to paint the areas the image leaves uncovered; the
+        /// In Fit mode this brush paints the areas the image leaves uncovered; the
         /// constructor sets it to transparent.
         /// </summary>
         public Brush FillEmptyPixelsBrush { get; set; }
@@ -65,8 +65,7 @@ namespace RecordingApp.Core.DataModel.Images
                 //Fit:Empty=Transparent background, Aspect=White background
                 if (mode == ImageScalingMode.Fit)
                 {
-                    if (dstDims.Width != width || dstDims.Height != height)
-                        graphics.FillRectangle(this.FillEmptyPixelsBrush, 0, 0, dstDims.Width, dstDims.Height);
+                    graphics.FillRectangle(this.FillEmptyPixelsBrush, 0, 0, dstDims.Width, dstDims.Height);
                 }
                 // Only srcRect of the source is drawn. In fill mode that is the centred crop; in
                 // every other mode it is the whole image.
