@@ -18,6 +18,10 @@ namespace RecordingApp.Core.DataModel.Entities
 		/// </summary>
 		File = 'F',
 		/// <summary>
+		/// Document (stored as a file)
+		/// </summary>
+		Document = File,
+		/// <summary>
 		/// A complete recording
 		/// </summary>
 		Recording = 'R',

@@ -4,7 +4,6 @@
  */
 using System;
 using Newtonsoft.Json;
-using RecordingApp.Core.Extensions;
 
 namespace RecordingApp.Core.Integration.Serialization
 {

@@ -6,7 +6,6 @@
 using System;
 using System.Collections.Generic;
 using Newtonsoft.Json;
-using RecordingApp.Core.Extensions;
 
 namespace RecordingApp.Core.Integration.Serialization
 {
