@@ -1,0 +1,228 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Threading.Tasks;
+using Caliburn.Micro;
+using Microsoft.WindowsAzure.Storage.Auth;
+using Microsoft.WindowsAzure.Storage.Blob;
+using Moq;
+using Newtonsoft.Json.Linq;
+using RecordingApp.Core.DataModel.Entities;
+using RecordingApp.Core.ErrorHandling;
+using RecordingApp.Core.Messages;
+using RecordingApp.Core.RemoteOperations;
+using RecordingApp.Core.ServerIntegration;
+using RecordingApp.Core.Tasks;
+using RecordingApp.Core.Telemetry;
+using Xunit;
+
+namespace RecordingApp.Core.Tests
+{
+    /// <summary>
+    /// Against the stand-in server on Config's address and Azurite (see .ci/run). One class, so the tests
+    /// that expire tokens or change the latest version never run alongside the others.
+    /// </summary>
+    public class ServerTests : IErrorReporter, IHandle<RecordingUploadStatusChangedMessage>, IDisposable
+    {
+        private const string User = "tester@example.com", Password = "secret";
+        // Azurite's published development account key.
+        private static readonly CloudBlobClient Blobs = new CloudBlobClient(new Uri("http://devstoreaccount1.blob.localhost:10010"),
+            new StorageCredentials("devstoreaccount1", "Eby8vdM02xNOcqFlqUwJPLlmEtlCDXJ1OUzFT50uSRZ6IFsuFq2UVErCz4I6tq/K1SZFPTOtr/KBHBeksoGMGw=="));
+        private readonly string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "server-" + Guid.NewGuid())).FullName;
+        private readonly VelroroApiClient api = new VelroroApiClient(null, new ApiTokenSource());
+        private readonly TaskCompletionSource<Exception> finished = new TaskCompletionSource<Exception>();
+        private readonly Guid errorId = Guid.NewGuid();
+        private RecordingUploadStatusChangedMessage uploaded;
+        private PublishTask task;
+        private bool cancelAfterVideo;
+
+        public Guid ReportError(Exception exception, IDictionary<string, string> additionalData)
+        {
+            finished.TrySetResult(exception);
+            return errorId;
+        }
+
+        public void Handle(RecordingUploadStatusChangedMessage message)
+        {
+            uploaded = message;
+            if (cancelAfterVideo)
+                task.Cancel();
+        }
+
+        public void Dispose()
+        {
+            Directory.Delete(dir, true);
+        }
+
+        private static string Call(string method, string path, string body = "")
+        {
+            using (var web = new WebClient { BaseAddress = Config.Application_ServerAddress })
+                return method == "GET" ? web.DownloadString(path) : web.UploadString(path, method, body);
+        }
+
+        private static JObject State() => JObject.Parse(Call("GET", "test/state"));
+
+        private static byte[] Blob(string container, string name)
+        {
+            using (var stream = new MemoryStream())
+            {
+                Blobs.GetContainerReference(container).GetBlockBlobReference(name).DownloadToStream(stream);
+                return stream.ToArray();
+            }
+        }
+
+        private static async Task<bool> Eventually(Func<bool> condition)
+        {
+            for (var i = 0; i < 150 && !condition(); i++)
+                await Task.Delay(100);
+            return condition();
+        }
+
+        private string WriteFile(string name)
+        {
+            var path = Path.Combine(dir, name);
+            File.WriteAllBytes(path, Guid.NewGuid().ToByteArray());
+            return path;
+        }
+
+        private Task<FileUploadReference> CreateRecording(Guid id) =>
+            api.CreateRecordingAsync(new CreateRecording { Id = id, Title = "Portfolio", RecordingDate = DateTime.UtcNow, CategoryIds = new List<Guid>() });
+
+        [Fact]
+        public async Task AnExpiredTokenIsRenewedOnceAndTheCallRepeated()
+        {
+            Assert.Equal("Test User", (await api.LoginAsync(User, Password)).GetFullName());
+            var refreshes = (int)State()["TokenRefreshes"];
+            Call("POST", "test/expire-tokens");
+            Assert.NotNull(await api.GetPortfolioRecordings());
+            Assert.Equal(refreshes + 1, (int)State()["TokenRefreshes"]);
+        }
+
+        [Fact]
+        public async Task AWrongPasswordIsRefused()
+        {
+            await Assert.ThrowsAsync<InvalidLoginException>(() => api.LoginAsync(User, "wrong"));
+            Assert.False(api.IsAuthenticated);
+        }
+
+        [Fact]
+        public async Task PortfolioListsTheUsersRecordings()
+        {
+            await api.LoginAsync(User, Password);
+            var id = Guid.NewGuid();
+            await CreateRecording(id);
+            Assert.Equal("Portfolio", (await api.GetPortfolioRecordings()).Recordings.Single(r => r.Id == id).Title);
+        }
+
+        [Fact]
+        public async Task ABadRequestCarriesTheServersErrorBody()
+        {
+            await api.LoginAsync(User, Password);
+            var id = Guid.NewGuid();
+            await CreateRecording(id);
+            var e = await Assert.ThrowsAsync<VelroroApiException>(() => CreateRecording(id));
+            Assert.Equal("RecordingAlreadyExists", e.Error.ErrorCode);
+        }
+
+        [Fact]
+        public async Task VersionCheckReadsTheLatestVersionAndGivesNullForAnotherBody()
+        {
+            try
+            {
+                Call("PUT", "test/latest-version", "<Release><LatestVersion>9.1.0</LatestVersion></Release>");
+                Assert.Equal(new Version(9, 1, 0), await api.GetLatestSoftwareVersionAsync());
+                Call("PUT", "test/latest-version", "{\"LatestVersion\":\"9.1.0\"}");
+                Assert.Null(await api.GetLatestSoftwareVersionAsync());
+            }
+            finally
+            {
+                Call("PUT", "test/latest-version", "<?xml version=\"1.0\"?><Release><LatestVersion>2.3.1</LatestVersion></Release>");
+            }
+        }
+
+        private async Task<ShareViewModel> Publish(bool cancelAfterVideo)
+        {
+            await api.LoginAsync(User, Password);
+            var video = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "sample.mp4");
+            var recording = new Recording { Id = Guid.NewGuid(), Title = "Check-up", FileName = "sample.mp4", PhysicalPath = video,
+                RecordingDate = DateTime.UtcNow, Duration = TimeSpan.FromSeconds(2), FileSize = new FileInfo(video).Length };
+            for (var i = 1; i <= 2; i++)
+                recording.Snapshots.Add(new Snapshot { Id = Guid.NewGuid(), Time = TimeSpan.FromSeconds(i), Note = "bookmark", PhysicalPath = WriteFile($"bookmark{i}.jpg") });
+            var share = new ShareViewModel(api, null, null, null, null, null, null)
+            {
+                Recording = recording, Subject = "Check-up", Message = "Please have a look", ParticipantsText = "a@example.com; b@example.com"
+            };
+            share.AddAttachment(WriteFile("photo.jpg"));
+            var events = new EventAggregator();
+            events.Subscribe(this);
+            this.cancelAfterVideo = cancelAfterVideo;
+            task = new PublishTask(null, this, api, share, Mock.Of<IApplicationTelemetry>(), events);
+            task.Completed += (s, e) => finished.TrySetResult(null);
+            task.Run();
+            return share;
+        }
+
+        [Fact]
+        public async Task PublishUploadsRecordingBookmarksAndPhotoIntoANewCase()
+        {
+            var share = await Publish(false);
+            Assert.Same(finished.Task, await Task.WhenAny(finished.Task, Task.Delay(30000)));
+            Assert.Null(finished.Task.Result);
+            var recording = share.Recording;
+            Assert.Same(recording, uploaded.Recording);
+            Assert.Equal(UploadStatus.Finished, uploaded.Status);
+            Assert.Equal(File.ReadAllBytes(recording.PhysicalPath), Blob("rec-" + recording.Id, "sample.mp4"));
+            foreach (var snapshot in recording.Snapshots)
+                Assert.Equal(File.ReadAllBytes(snapshot.PhysicalPath), Blob("rec-" + recording.Id, Path.GetFileName(snapshot.PhysicalPath)));
+            var photo = share.Attachments.Single();
+            Assert.Equal(File.ReadAllBytes(photo.Path), Blob("doc-" + photo.Id, "photo.jpg"));
+
+            var state = State();
+            Assert.Equal("UploadComplete", (string)state["Recordings"].Single(r => (Guid)r["Id"] == recording.Id)["Status"]);
+            var @case = state["Cases"].Single(c => (Guid)c["Id"] == share.CaseId);
+            Assert.Equal("Check-up", (string)@case["Name"]);
+            var message = @case["Messages"].Single();
+            Assert.Equal("Please have a look", (string)message["Message"]);
+            Assert.Equal(new[] { recording.Id, photo.Id.Value }, message["Attachments"].Select(a => (Guid)a["AttachedItemId"]));
+            Assert.Equal(new[] { "a@example.com", "b@example.com" }, @case["Participants"].Values<string>());
+        }
+
+        [Fact]
+        public async Task CancelDeletesTheRecordingAndCaseThePublishCreated()
+        {
+            var share = await Publish(true);
+            Assert.True(await Eventually(() =>
+            {
+                var state = State();
+                return uploaded != null && !task.IsRunning
+                    && !state["Recordings"].Any(r => (Guid)r["Id"] == share.Recording.Id)
+                    && !state["Cases"].Any(c => (Guid)c["Id"] == share.CaseId);
+            }));
+            Assert.False(finished.Task.IsCompleted);
+        }
+
+        [Fact]
+        public async Task SendReportUploadsTheDumpToTheAddressFromTheServer()
+        {
+            TestProgram.EnsureEntryAssembly();
+            var dialog = new UncaughtExceptionViewModel(new InvalidOperationException("boom"), null, this);
+            dialog.SendReport();
+            Assert.True(await Eventually(() => !dialog.IsBusySending));
+            Assert.Equal("Sent", dialog.SendStatus);
+            var name = ((string)State()["ErrorAttachments"].Single(a => ((string)a).StartsWith(errorId + "/"))).Split('/')[1];
+            Assert.Equal(File.ReadAllBytes(Path.Combine(Path.GetTempPath(), name)), Blob("err-" + errorId, name));
+        }
+
+        [Fact]
+        public async Task TelemetryEventsReachTheIngestionEndpoint()
+        {
+            TestProgram.EnsureEntryAssembly();
+            var telemetry = new AzureAppInsightTelemetryProvider();
+            telemetry.LoginFailed();
+            telemetry.Stop();
+            Assert.True(await Eventually(() => new[] { "AppStart", "LoginFailed", "AppClose" }.All(State()["Events"].Values<string>().Contains)));
+        }
+    }
+}
