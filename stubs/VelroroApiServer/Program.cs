@@ -15,7 +15,7 @@ using System.Linq;
 using System.Net;
 using System.Text;
 using System.Threading.Tasks;
-using Microsoft.WindowsAzure.Storage.Auth;
+using Microsoft.WindowsAzure.Storage;
 using Microsoft.WindowsAzure.Storage.Blob;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -25,8 +25,7 @@ namespace VelroroApiServer
 	static class Program
 	{
 		// Azurite's published development account key.
-		const string DevStoreKey = "Eby8vdM02xNOcqFlqUwJPLlmEtlCDXJ1OUzFT50uSRZ6IFsuFq2UVErCz4I6tq/K1SZFPTOtr/KBHBeksoGMGw==";
-		static readonly CloudBlobClient blobs = new CloudBlobClient(new Uri("http://devstoreaccount1.blob.localhost:10010"), new StorageCredentials("devstoreaccount1", DevStoreKey));
+		static readonly CloudBlobClient blobs = new CloudBlobClient(new Uri("http://devstoreaccount1.blob.localhost:10010"), CloudStorageAccount.DevelopmentStorageAccount.Credentials);
 		// user name -> password, user id, full name
 		static readonly Dictionary<string, string[]> users = new Dictionary<string, string[]>();
 		// token -> user name

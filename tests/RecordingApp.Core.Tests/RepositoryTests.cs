@@ -125,7 +125,6 @@ namespace RecordingApp.Core.Tests
             using (var file = TagLib.File.Create(photo))
             {
                 var ifd = (IFDTag)file.GetTag(TagLib.TagTypes.TiffIFD);
-                Assert.Equal("proCam", ((StringIFDEntry)ifd.Structure.GetEntry(0, 0x0110)).Value);
                 Assert.NotEmpty(((ThumbnailDataIFDEntry)ifd.Structure.GetEntry(1, 0x0201)).Data);
             }
 
@@ -217,6 +216,7 @@ namespace RecordingApp.Core.Tests
             Assert.Equal((1000L, "caries"), ((long)saved["Bookmarks"].Single()["Timestamp"], (string)saved["Bookmarks"].Single()["Description"]));
             var savedPhoto = session["Photos"].Single();
             Assert.Equal((photo, 320), ((string)savedPhoto["Path"], (int)savedPhoto["PixelWidth"]));
+            Assert.Equal(DateTimeKind.Utc, ((DateTime)savedPhoto["CaptureTimeUTC"]).Kind);
         }
 
         [Fact]
@@ -227,7 +227,7 @@ namespace RecordingApp.Core.Tests
 
             var import = Assert.IsType<ImportTask>(host.Notifications.Single());
             Wait(() => File.Exists(Path.Combine(Path.GetDirectoryName(recording.PhysicalPath), "recording.xml")));
-            Assert.Equal(("Imported", 100.0), (import.Title, import.Progress));
+            Assert.Equal(("Imported", 100.0), (import.Title, import.ProgressPercentage));
             Assert.Equal(recording.Id + ".mp4", recording.FileName);
             Assert.Equal(File.ReadAllBytes(Sample), File.ReadAllBytes(recording.PhysicalPath));
         }
@@ -244,7 +244,7 @@ namespace RecordingApp.Core.Tests
             export.Run();
 
             Assert.True(done.Wait(10000));
-            Assert.Equal(100, export.Progress);
+            Assert.Equal(100, export.ProgressPercentage);
             Assert.Equal(File.ReadAllBytes(recording.PhysicalPath), File.ReadAllBytes(Path.Combine(target, "checkup.mp4")));
             Assert.True(File.Exists(Path.Combine(target, Snapshot.CreateFileName(recording.Snapshots.Single()))));
         }

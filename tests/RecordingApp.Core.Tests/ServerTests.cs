@@ -5,7 +5,7 @@ using System.Linq;
 using System.Net;
 using System.Threading.Tasks;
 using Caliburn.Micro;
-using Microsoft.WindowsAzure.Storage.Auth;
+using Microsoft.WindowsAzure.Storage;
 using Microsoft.WindowsAzure.Storage.Blob;
 using Moq;
 using Newtonsoft.Json.Linq;
@@ -27,9 +27,9 @@ namespace RecordingApp.Core.Tests
     public class ServerTests : IErrorReporter, IHandle<RecordingUploadStatusChangedMessage>, IDisposable
     {
         private const string User = "tester@example.com", Password = "secret";
-        // Azurite's published development account key.
+        // Azurite's development account.
         private static readonly CloudBlobClient Blobs = new CloudBlobClient(new Uri("http://devstoreaccount1.blob.localhost:10010"),
-            new StorageCredentials("devstoreaccount1", "Eby8vdM02xNOcqFlqUwJPLlmEtlCDXJ1OUzFT50uSRZ6IFsuFq2UVErCz4I6tq/K1SZFPTOtr/KBHBeksoGMGw=="));
+            CloudStorageAccount.DevelopmentStorageAccount.Credentials);
         private readonly string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "server-" + Guid.NewGuid())).FullName;
         private readonly VelroroApiClient api = new VelroroApiClient(null, new ApiTokenSource());
         private readonly TaskCompletionSource<Exception> finished = new TaskCompletionSource<Exception>();

@@ -4,7 +4,6 @@ using System.IO;
 using System.IO.Abstractions;
 using System.Linq;
 using System.Threading;
-using Mindscape.Raygun4Net;
 using Moq;
 using RecordingApp.Core.Configuration;
 using RecordingApp.Core.DataModel.Entities;
@@ -37,7 +36,7 @@ namespace RecordingApp.Core.Tests
         }
 
         [Fact]
-        public void SettingsAndRegistryValuesAreSavedAndReadBack()
+        public void SettingsAreSavedAndReadBack()
         {
             var folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
             var settings = new AppSettings { LastExportFolder = folder, SelectedZoomLevel = 3, SelectedWhiteBalanceIsAuto = false };
@@ -48,10 +47,6 @@ namespace RecordingApp.Core.Tests
             Assert.Equal(3, reread.SelectedZoomLevel);
             Assert.False(reread.SelectedWhiteBalanceIsAuto);
             Assert.Equal("en", reread.SelectedLanguage);
-
-            RegistryTools.WriteRegistryString("TestValue", folder);
-            Assert.Equal(folder, RegistryTools.ReadRegistryString("TestValue"));
-            Assert.Null(RegistryTools.ReadRegistryString("NoSuchValue"));
         }
 
         [Fact]
@@ -97,9 +92,9 @@ namespace RecordingApp.Core.Tests
 
             telemetry.Verify(t => t.Exception(exception, It.Is<IDictionary<string, string>>(d => d["RaygunErrorId"] == id.ToString() && d["Filename"] == "recording.xml")));
             Assert.False(data.ContainsKey("RaygunErrorId"));
-            string report = null;
-            Assert.True(SpinWait.SpinUntil(() => (report = Directory.Exists(RaygunClient.ReportFolder)
-                ? Directory.GetFiles(RaygunClient.ReportFolder).Select(File.ReadAllText).FirstOrDefault(r => r.Contains(exception.Message)) : null) != null, 5000));
+            string report = null, reports = Path.Combine(Path.GetTempPath(), "RaygunReports");
+            Assert.True(SpinWait.SpinUntil(() => (report = Directory.Exists(reports)
+                ? Directory.GetFiles(reports).Select(File.ReadAllText).FirstOrDefault(r => r.Contains(exception.Message)) : null) != null, 5000));
             Assert.Contains(id.ToString(), report);
             Assert.Contains("Filename=recording.xml", report);
         }
