@@ -1,5 +1,5 @@
 /*
- * Code-behind for the import panel, which only loads its XAML layout, an empty grid, and is
+ * Code-behind for the import panel, which only loads its XAML layout, the metadata editor, and is
  * excluded from code coverage.
  */
 using System.Diagnostics.CodeAnalysis;
