@@ -31,7 +31,8 @@ namespace VelroroApiServer
 		// token -> user name
 		static readonly Dictionary<string, string> accessTokens = new Dictionary<string, string>(), refreshTokens = new Dictionary<string, string>();
 		static readonly Dictionary<Guid, JObject> recordings = new Dictionary<Guid, JObject>(), documents = new Dictionary<Guid, JObject>(), cases = new Dictionary<Guid, JObject>();
-		static readonly List<string> errorAttachments = new List<string>(), events = new List<string>();
+		static readonly List<string> errorAttachments = new List<string>();
+		static readonly List<JObject> events = new List<JObject>();
 		static int tokenRefreshes;
 		static string latestVersionReply;
 
@@ -90,7 +91,7 @@ namespace VelroroApiServer
 					return Token(body.Split('&').Select(p => p.Split('=')).ToDictionary(p => WebUtility.UrlDecode(p[0]), p => WebUtility.UrlDecode(p.Length > 1 ? p[1] : "")));
 				case "POST v2/track":
 					var items = body.Split('\n').Where(l => l.Trim().Length > 0).Select(l => JObject.Parse(l)).ToList();
-					events.AddRange(items.Select(i => (string)i["data"]?["baseData"]?["name"] ?? (string)i["data"]?["baseType"]));
+					events.AddRange(items.Select(i => new JObject { ["Name"] = (string)i["data"]?["baseData"]?["name"] ?? (string)i["data"]?["baseType"], ["Properties"] = i["data"]?["baseData"]?["properties"] }));
 					return (200, new { itemsReceived = items.Count, itemsAccepted = items.Count, errors = new object[0] });
 				case "GET Release/LatestVersion":
 					return (200, latestVersionReply);
@@ -165,8 +166,9 @@ namespace VelroroApiServer
 		{
 			form.TryGetValue("refresh_token", out var refresh);
 			string name;
-			if (form["grant_type"] == "password" && users.TryGetValue(form["username"], out var user) && user[0] == form["password"])
-				refreshTokens[refresh = Guid.NewGuid().ToString("N")] = name = form["username"];
+			if (form["grant_type"] == "password" && form.TryGetValue("username", out var login) && users.TryGetValue(login, out var user)
+				&& form.TryGetValue("password", out var password) && user[0] == password)
+				refreshTokens[refresh = Guid.NewGuid().ToString("N")] = name = login;
 			else if (form["grant_type"] != "refresh_token" || !refreshTokens.TryGetValue(refresh ?? "", out name))
 				return (400, new { error = "invalid_grant" });
 			else

@@ -9,7 +9,6 @@ using System.Linq;
 using System.Threading;
 using Autofac;
 using Caliburn.Micro;
-using Moq;
 using Newtonsoft.Json.Linq;
 using RecordingApp.Core.Configuration;
 using RecordingApp.Core.DataModel.Entities;
@@ -39,8 +38,9 @@ namespace RecordingApp.Core.Tests
         private readonly AppSettings settings = new AppSettings();
         private readonly IEventAggregator events = new EventAggregator();
         private readonly Host host = new Host();
-        private readonly Mock<IErrorReporter> errors = new Mock<IErrorReporter>();
-        private readonly Mock<IApplicationTelemetry> telemetry = new Mock<IApplicationTelemetry>();
+        // As the bootstrapper builds them.
+        private readonly AzureAppInsightTelemetryProvider telemetry = new AzureAppInsightTelemetryProvider();
+        private readonly ChainedErrorReporter errors;
         private readonly FileSystemRecordingRepository repository;
 
         private class Host : PropertyChangedBase, INotificationHost
@@ -50,6 +50,8 @@ namespace RecordingApp.Core.Tests
 
         public RepositoryTests()
         {
+            TestProgram.EnsureEntryAssembly();
+            errors = new ChainedErrorReporter(telemetry);
             settings.RecordingsDirectory = Path.Combine(root, "Videos");
             settings.PhotosDirectory = Path.Combine(root, "Pictures");
             settings.LastRecorderName = "Dr Who";
@@ -62,9 +64,9 @@ namespace RecordingApp.Core.Tests
             FileSystemTools.PersistentlyDeleteDirectoryAsync(root).Wait();
         }
 
-        private FileSystemRecordingRepository Open(IErrorReporter errorReporter = null)
+        private FileSystemRecordingRepository Open()
         {
-            var opened = new FileSystemRecordingRepository(events, settings, new NotificationHub(new Lazy<INotificationHost>(() => host)), new FileSystem(), errorReporter ?? errors.Object);
+            var opened = new FileSystemRecordingRepository(events, settings, new NotificationHub(new Lazy<INotificationHost>(() => host)), new FileSystem(), errors);
             opened.Open();
             return opened;
         }
@@ -173,10 +175,10 @@ namespace RecordingApp.Core.Tests
             builder.RegisterInstance(events).As<IEventAggregator>();
             builder.RegisterInstance(repository).As<IFileSystemRecordingRepository>();
             builder.RegisterInstance(settings).As<IAppSettings>();
-            builder.RegisterInstance(telemetry.Object).As<IApplicationTelemetry>();
+            builder.RegisterInstance(telemetry).As<IApplicationTelemetry>();
             builder.RegisterType<UnsavedRecordingViewModel>();
             container = builder.Build();
-            var restore = new RestoreViewModel(container, repository, telemetry.Object);
+            var restore = new RestoreViewModel(container, repository, telemetry);
             restore.SetRecordings(repository.GetUnsavedRecordings());
 
             Assert.Equal(2, restore.Recordings.Count);
@@ -191,9 +193,11 @@ namespace RecordingApp.Core.Tests
             Assert.Equal(("Dr Who", "Other"), (saved.Creator.Username, saved.Subcategories.Single().Name));
             Assert.True(File.Exists(Path.Combine(settings.RecordingsDirectory, "Recordings", saved.Id.ToString(), saved.Id + ".mp4")));
             Wait(() => !Directory.EnumerateFileSystemEntries(workspace).Any());
-            telemetry.Verify(t => t.UnsavedRecordingsRecovered(2));
-            telemetry.Verify(t => t.RecoveredRecordingSaved());
-            telemetry.Verify(t => t.RecoveredRecordingDeleted());
+            telemetry.Stop();
+            Wait(() => ServerTests.State()["Events"].Any(e => (string)e["Name"] == "UnsavedRecordingsRecovered" && (string)e["Properties"]["Count"] == "2"));
+            var names = ServerTests.State()["Events"].Select(e => (string)e["Name"]).ToList();
+            Assert.Contains("RecoveredRecordingSaved", names);
+            Assert.Contains("RecoveredRecordingDeleted", names);
         }
 
         [Fact]
@@ -233,19 +237,16 @@ namespace RecordingApp.Core.Tests
         }
 
         [Fact]
-        public void ExportTaskCopiesVideoAndSnapshots()
+        public void ExportCopiesVideoAndSnapshotsIntoANewFolderOfTheChosenOne()
         {
             var recording = Record();
-            var target = Path.Combine(root, "Export", "Checkup");
-            var export = new ExportTask(errors.Object, new ExportParameters(target, "checkup.mp4", true, true), recording);
-            var done = new ManualResetEventSlim();
-            export.Completed += (s, e) => done.Set();
+            settings.LastExportFolder = Directory.CreateDirectory(Path.Combine(root, "Export")).FullName;
+            new ExportViewModel(recording, settings, new NotificationHub(new Lazy<INotificationHost>(() => host)), errors).Export();
 
-            export.Run();
-
-            Assert.True(done.Wait(10000));
-            Assert.Equal(100, export.ProgressPercentage);
-            Assert.Equal(File.ReadAllBytes(recording.PhysicalPath), File.ReadAllBytes(Path.Combine(target, "checkup.mp4")));
+            var export = Assert.IsType<ExportTask>(host.Notifications.Single());
+            Wait(() => export.ProgressPercentage == 100 && !export.IsRunning);
+            var target = Directory.GetDirectories(settings.LastExportFolder).Single();
+            Assert.Equal(File.ReadAllBytes(recording.PhysicalPath), File.ReadAllBytes(Path.Combine(target, recording.FileName)));
             Assert.True(File.Exists(Path.Combine(target, Snapshot.CreateFileName(recording.Snapshots.Single()))));
         }
 
@@ -259,12 +260,11 @@ namespace RecordingApp.Core.Tests
             Directory.CreateDirectory(Path.GetDirectoryName(broken));
             File.WriteAllText(broken, "<Recording><Id>");
 
-            var reported = new Mock<IErrorReporter>();
-            var reopened = Open(reported.Object);
+            var reopened = Open();
             reopened.Close();
             Assert.Empty(reopened.Recordings);
-            reported.Verify(e => e.ReportError(It.IsAny<Exception>(), It.Is<IDictionary<string, string>>(d => d["Filename"] == broken)), Times.Once);
-            reported.VerifyNoOtherCalls();
+            Wait(() => TestProgram.RaygunReports().Any(r => r.Contains("Filename=" + broken)));
+            Assert.DoesNotContain(TestProgram.RaygunReports(), r => r.Contains(Path.Combine(recordings, "no-xml")));
 
             var notVideo = new Recording { PhysicalPath = Path.Combine(root, "notes.mp4") };
             File.WriteAllText(notVideo.PhysicalPath, "not a video");

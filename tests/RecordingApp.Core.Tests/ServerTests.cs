@@ -7,7 +7,6 @@ using System.Threading.Tasks;
 using Caliburn.Micro;
 using Microsoft.WindowsAzure.Storage;
 using Microsoft.WindowsAzure.Storage.Blob;
-using Moq;
 using Newtonsoft.Json.Linq;
 using RecordingApp.Core.DataModel.Entities;
 using RecordingApp.Core.ErrorHandling;
@@ -24,7 +23,7 @@ namespace RecordingApp.Core.Tests
     /// Against the stand-in server on Config's address and Azurite (see .ci/run). One class, so the tests
     /// that expire tokens or change the latest version never run alongside the others.
     /// </summary>
-    public class ServerTests : IErrorReporter, IHandle<RecordingUploadStatusChangedMessage>, IDisposable
+    public class ServerTests : IHandle<RecordingUploadStatusChangedMessage>, IDisposable
     {
         private const string User = "tester@example.com", Password = "secret";
         // Azurite's development account.
@@ -32,16 +31,18 @@ namespace RecordingApp.Core.Tests
             CloudStorageAccount.DevelopmentStorageAccount.Credentials);
         private readonly string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "server-" + Guid.NewGuid())).FullName;
         private readonly VelroroApiClient api = new VelroroApiClient(null, new ApiTokenSource());
-        private readonly TaskCompletionSource<Exception> finished = new TaskCompletionSource<Exception>();
-        private readonly Guid errorId = Guid.NewGuid();
+        private readonly TaskCompletionSource<bool> finished = new TaskCompletionSource<bool>();
+        // As the bootstrapper builds them.
+        private readonly AzureAppInsightTelemetryProvider telemetry = new AzureAppInsightTelemetryProvider();
+        private readonly ChainedErrorReporter errorReporter;
         private RecordingUploadStatusChangedMessage uploaded;
         private PublishTask task;
         private bool cancelAfterVideo;
 
-        public Guid ReportError(Exception exception, IDictionary<string, string> additionalData)
+        public ServerTests()
         {
-            finished.TrySetResult(exception);
-            return errorId;
+            TestProgram.EnsureEntryAssembly();
+            errorReporter = new ChainedErrorReporter(telemetry);
         }
 
         public void Handle(RecordingUploadStatusChangedMessage message)
@@ -56,13 +57,13 @@ namespace RecordingApp.Core.Tests
             Directory.Delete(dir, true);
         }
 
-        private static string Call(string method, string path, string body = "")
+        internal static string Call(string method, string path, string body = "")
         {
             using (var web = new WebClient { BaseAddress = Config.Application_ServerAddress })
                 return method == "GET" ? web.DownloadString(path) : web.UploadString(path, method, body);
         }
 
-        private static JObject State() => JObject.Parse(Call("GET", "test/state"));
+        internal static JObject State() => JObject.Parse(Call("GET", "test/state"));
 
         private static byte[] Blob(string container, string name)
         {
@@ -73,7 +74,7 @@ namespace RecordingApp.Core.Tests
             }
         }
 
-        private static async Task<bool> Eventually(Func<bool> condition)
+        internal static async Task<bool> Eventually(Func<bool> condition)
         {
             for (var i = 0; i < 150 && !condition(); i++)
                 await Task.Delay(100);
@@ -101,9 +102,20 @@ namespace RecordingApp.Core.Tests
         }
 
         [Fact]
-        public async Task AWrongPasswordIsRefused()
+        public async Task AWrongPasswordIsRefusedAndTheSignedInUserStays()
         {
+            var user = await api.LoginAsync(User, Password);
             await Assert.ThrowsAsync<InvalidLoginException>(() => api.LoginAsync(User, "wrong"));
+            Assert.Same(user, api.CurrentUser);
+        }
+
+        [Fact]
+        public async Task SignInWithAnEmptyPasswordBoxShowsSignInFailed()
+        {
+            var login = new LoginViewModel(api, telemetry) { Username = User };
+            login.Login();
+            Assert.True(await Eventually(() => login.LoginError != null));
+            Assert.Equal(Config.Resource["Login_Failed_Message"], login.LoginError);
             Assert.False(api.IsAuthenticated);
         }
 
@@ -154,12 +166,12 @@ namespace RecordingApp.Core.Tests
             {
                 Recording = recording, Subject = "Check-up", Message = "Please have a look", ParticipantsText = "a@example.com; b@example.com"
             };
-            share.AddAttachment(WriteFile("photo.jpg"));
+            share.AddAttachment(WriteFile("Jaw left side.jpg"));
             var events = new EventAggregator();
             events.Subscribe(this);
             this.cancelAfterVideo = cancelAfterVideo;
-            task = new PublishTask(null, this, api, share, Mock.Of<IApplicationTelemetry>(), events);
-            task.Completed += (s, e) => finished.TrySetResult(null);
+            task = new PublishTask(null, errorReporter, api, share, telemetry, events);
+            task.Completed += (s, e) => finished.TrySetResult(true);
             task.Run();
             return share;
         }
@@ -169,7 +181,6 @@ namespace RecordingApp.Core.Tests
         {
             var share = await Publish(false);
             Assert.Same(finished.Task, await Task.WhenAny(finished.Task, Task.Delay(30000)));
-            Assert.Null(finished.Task.Result);
             var recording = share.Recording;
             Assert.Same(recording, uploaded.Recording);
             Assert.Equal(UploadStatus.Finished, uploaded.Status);
@@ -177,7 +188,7 @@ namespace RecordingApp.Core.Tests
             foreach (var snapshot in recording.Snapshots)
                 Assert.Equal(File.ReadAllBytes(snapshot.PhysicalPath), Blob("rec-" + recording.Id, Path.GetFileName(snapshot.PhysicalPath)));
             var photo = share.Attachments.Single();
-            Assert.Equal(File.ReadAllBytes(photo.Path), Blob("doc-" + photo.Id, "photo.jpg"));
+            Assert.Equal(File.ReadAllBytes(photo.Path), Blob("doc-" + photo.Id, "Jaw left side.jpg"));
 
             var state = State();
             Assert.Equal("UploadComplete", (string)state["Recordings"].Single(r => (Guid)r["Id"] == recording.Id)["Status"]);
@@ -206,23 +217,22 @@ namespace RecordingApp.Core.Tests
         [Fact]
         public async Task SendReportUploadsTheDumpToTheAddressFromTheServer()
         {
-            TestProgram.EnsureEntryAssembly();
-            var dialog = new UncaughtExceptionViewModel(new InvalidOperationException("boom"), null, this);
+            var message = "boom " + Guid.NewGuid();
+            var dialog = new UncaughtExceptionViewModel(new InvalidOperationException(message), null, errorReporter);
             dialog.SendReport();
             Assert.True(await Eventually(() => !dialog.IsBusySending));
             Assert.Equal("Sent", dialog.SendStatus);
-            var name = ((string)State()["ErrorAttachments"].Single(a => ((string)a).StartsWith(errorId + "/"))).Split('/')[1];
-            Assert.Equal(File.ReadAllBytes(Path.Combine(Path.GetTempPath(), name)), Blob("err-" + errorId, name));
+            var report = TestProgram.RaygunReports().Single(r => r.Contains(message));
+            var attachment = ((string)State()["ErrorAttachments"].Single(a => report.Contains(((string)a).Split('/')[0]))).Split('/');
+            Assert.Equal(File.ReadAllBytes(Path.Combine(Path.GetTempPath(), attachment[1])), Blob("err-" + attachment[0], attachment[1]));
         }
 
         [Fact]
         public async Task TelemetryEventsReachTheIngestionEndpoint()
         {
-            TestProgram.EnsureEntryAssembly();
-            var telemetry = new AzureAppInsightTelemetryProvider();
             telemetry.LoginFailed();
             telemetry.Stop();
-            Assert.True(await Eventually(() => new[] { "AppStart", "LoginFailed", "AppClose" }.All(State()["Events"].Values<string>().Contains)));
+            Assert.True(await Eventually(() => new[] { "AppStart", "LoginFailed", "AppClose" }.All(State()["Events"].Select(e => (string)e["Name"]).Contains)));
         }
     }
 }

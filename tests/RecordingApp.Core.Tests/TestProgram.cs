@@ -1,4 +1,7 @@
 using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
 using System.Reflection;
 using Xunit;
 
@@ -24,6 +27,15 @@ namespace RecordingApp.Core.Tests
                 if (Assembly.GetEntryAssembly() == null)
                     AppDomain.CurrentDomain.ExecuteAssembly(typeof(TestProgram).Assembly.Location);
             }
+        }
+
+        /// <summary>
+        /// The error reports the Raygun stand-in has written so far, as text.
+        /// </summary>
+        public static IEnumerable<string> RaygunReports()
+        {
+            var folder = Path.Combine(Path.GetTempPath(), "RaygunReports");
+            return Directory.Exists(folder) ? Directory.GetFiles(folder).Select(File.ReadAllText).ToList() : new List<string>();
         }
     }
 }

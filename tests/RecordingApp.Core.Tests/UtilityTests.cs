@@ -4,7 +4,7 @@ using System.IO;
 using System.IO.Abstractions;
 using System.Linq;
 using System.Threading;
-using Moq;
+using System.Threading.Tasks;
 using RecordingApp.Core.Configuration;
 using RecordingApp.Core.DataModel.Entities;
 using RecordingApp.Core.ErrorHandling;
@@ -81,22 +81,23 @@ namespace RecordingApp.Core.Tests
         }
 
         [Fact]
-        public void ChainedErrorReporterSendsRaygunReportAndTelemetryExceptionWithTheSameId()
+        public async Task ChainedErrorReporterSendsRaygunReportAndTelemetryExceptionWithTheSameId()
         {
             TestProgram.EnsureEntryAssembly();
-            var telemetry = new Mock<IApplicationTelemetry>();
+            var telemetry = new AzureAppInsightTelemetryProvider();
             var exception = new InvalidOperationException("boom " + Guid.NewGuid());
             var data = new Dictionary<string, string> { { "Filename", "recording.xml" } };
 
-            var id = new ChainedErrorReporter(telemetry.Object).ReportError(exception, data);
+            var id = new ChainedErrorReporter(telemetry).ReportError(exception, data);
+            telemetry.Stop();
 
-            telemetry.Verify(t => t.Exception(exception, It.Is<IDictionary<string, string>>(d => d["RaygunErrorId"] == id.ToString() && d["Filename"] == "recording.xml")));
             Assert.False(data.ContainsKey("RaygunErrorId"));
-            string report = null, reports = Path.Combine(Path.GetTempPath(), "RaygunReports");
-            Assert.True(SpinWait.SpinUntil(() => (report = Directory.Exists(reports)
-                ? Directory.GetFiles(reports).Select(File.ReadAllText).FirstOrDefault(r => r.Contains(exception.Message)) : null) != null, 5000));
+            string report = null;
+            Assert.True(SpinWait.SpinUntil(() => (report = TestProgram.RaygunReports().FirstOrDefault(r => r.Contains(exception.Message))) != null, 5000));
             Assert.Contains(id.ToString(), report);
             Assert.Contains("Filename=recording.xml", report);
+            Assert.True(await ServerTests.Eventually(() => ServerTests.State()["Events"].Any(e => (string)e["Name"] == "ExceptionData"
+                && (string)e["Properties"]["RaygunErrorId"] == id.ToString() && (string)e["Properties"]["Filename"] == "recording.xml")));
         }
 
         [Fact]
