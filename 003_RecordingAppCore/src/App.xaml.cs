@@ -1,3 +1,7 @@
+/*
+ * The WPF application. App.xaml holds the bootstrapper and the window styles that the window
+ * manager looks up by key.
+ */
 using System.Windows;
 
 namespace RecordingApp.Core

@@ -1,4 +1,4 @@
-// Stand-in for ExifLibrary (ExifLibNet): reads and writes a JPEG's EXIF tags and thumbnail through TagLibSharp.
+// Stand-in for ExifLibrary (ExifLibNet): reads and writes a JPEG's EXIF tags, and writes its thumbnail, through TagLibSharp.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
