@@ -47,11 +47,13 @@ namespace Zenlero
 
             if (!groupDigits) return noSpacesResult;
 
-            // Each group of up to five characters is concatenated and the groups are joined with
-            // single spaces.
+            // Groups of five are counted from the right, so a shorter group comes first, and the
+            // groups are joined with single spaces.
             return noSpacesResult.
+                Reverse().
                 Paginate(5).
-                Select(g => g.JoinAsText(string.Empty)).
+                Select(g => g.Reverse().JoinAsText(string.Empty)).
+                Reverse().
                 JoinAsText(" ");
         }
 

@@ -1,4 +1,5 @@
 using System.Drawing;
+using System.Drawing.Imaging;
 using RecordingApp.Core.DataModel.Images;
 using Xunit;
 
@@ -21,6 +22,7 @@ namespace RecordingApp.Core.DataModel.Tests
             Assert.Equal(new Size(200, 200), scaled.Size);
             Assert.Equal(Color.Blue.ToArgb(), scaled.GetPixel(100, 10).ToArgb());
             Assert.Equal(Color.Red.ToArgb(), scaled.GetPixel(100, 100).ToArgb());
+            Assert.Equal(new Size(200, 200), scaler.Scale(new Bitmap(400, 100, PixelFormat.Format8bppIndexed), 200, 200, ImageScalingMode.Fit).Size);
         }
 
         [Fact]

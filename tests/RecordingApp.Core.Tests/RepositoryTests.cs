@@ -14,6 +14,7 @@ using RecordingApp.Core.Configuration;
 using RecordingApp.Core.DataModel.Entities;
 using RecordingApp.Core.ErrorHandling;
 using RecordingApp.Core.Recordings;
+using RecordingApp.Core.Messages;
 using RecordingApp.Core.Repository.Filesystem;
 using RecordingApp.Core.Snapshots;
 using RecordingApp.Core.Tasks;
@@ -120,8 +121,13 @@ namespace RecordingApp.Core.Tests
         [Fact]
         public void PhotoIsSavedWithExifThumbnailListedBySessionAndDeleted()
         {
+            var gallery = new SnapshotListViewModel(repository, events);
             using (var frame = new Bitmap(320, 240))
+            {
                 repository.SaveNewPhoto("Visit 1", frame, null, Camera);
+                repository.SaveNewPhoto("Visit 10", frame, null, Camera);
+            }
+            Assert.Equal(new[] { "Visit 1", "Visit 10" }, gallery.Snapshots.Select(s => s.SessionName).OrderBy(n => n));
 
             var photo = repository.GetPhotos().Single(s => s.Name == "Visit 1").Images.Single();
             using (var file = TagLib.File.Create(photo))
@@ -130,9 +136,16 @@ namespace RecordingApp.Core.Tests
                 Assert.NotEmpty(((ThumbnailDataIFDEntry)ifd.Structure.GetEntry(1, 0x0201)).Data);
             }
 
+            // The session folder deleted outside the program, as the watcher reports it.
+            gallery.Handle(new PhotosUpdatedMessage { ChangeType = WatcherChangeTypes.Deleted, FullPath = Path.GetDirectoryName(photo) });
+            Assert.Equal("Visit 10", gallery.Snapshots.Single().SessionName);
+
             repository.DeletePhoto(photo);
             Assert.False(Directory.Exists(Path.GetDirectoryName(photo)));
             Assert.DoesNotContain(repository.GetPhotos(), s => s.Name == "Visit 1");
+
+            repository.SaveNewPhoto("Visit 4", null, new byte[] { 1, 2, 3 }, Camera);
+            Wait(() => TestProgram.RaygunReports().Any(r => r.Contains("Filename=" + Path.Combine(settings.PhotosDirectory, "Visit 4"))));
         }
 
         [Fact]
@@ -221,6 +234,10 @@ namespace RecordingApp.Core.Tests
             var savedPhoto = session["Photos"].Single();
             Assert.Equal((photo, 320), ((string)savedPhoto["Path"], (int)savedPhoto["PixelWidth"]));
             Assert.Equal(DateTimeKind.Utc, ((DateTime)savedPhoto["CaptureTimeUTC"]).Kind);
+
+            recording.Subcategories.Clear();
+            repository.SaveRecording(recording);
+            Assert.Null((string)JObject.Parse(File.ReadAllText(repository.RecordingSessionFilePath))["Recordings"].Single()["Category"]);
         }
 
         [Fact]

@@ -158,10 +158,11 @@ namespace RecordingApp.Core.Tests
         {
             await api.LoginAsync(User, Password);
             var video = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "sample.mp4");
-            var recording = new Recording { Id = Guid.NewGuid(), Title = "Check-up", FileName = "sample.mp4", PhysicalPath = video,
+            var id = Guid.NewGuid();
+            var recording = new Recording { Id = id, Title = "Check-up", FileName = "sample.mp4", PhysicalPath = video,
                 RecordingDate = DateTime.UtcNow, Duration = TimeSpan.FromSeconds(2), FileSize = new FileInfo(video).Length };
             for (var i = 1; i <= 2; i++)
-                recording.Snapshots.Add(new Snapshot { Id = Guid.NewGuid(), Time = TimeSpan.FromSeconds(i), Note = "bookmark", PhysicalPath = WriteFile($"bookmark{i}.jpg") });
+                recording.Snapshots.Add(new Snapshot { Id = Guid.NewGuid(), Time = TimeSpan.FromSeconds(i), Note = "bookmark", PhysicalPath = WriteFile($"bookmark{i} of rec-{id}.jpg") });
             var share = new ShareViewModel(api, null, null, null, null, null, null)
             {
                 Recording = recording, Subject = "Check-up", Message = "Please have a look", ParticipantsText = "a@example.com; b@example.com"
@@ -225,6 +226,12 @@ namespace RecordingApp.Core.Tests
             var report = TestProgram.RaygunReports().Single(r => r.Contains(message));
             var attachment = ((string)State()["ErrorAttachments"].Single(a => report.Contains(((string)a).Split('/')[0]))).Split('/');
             Assert.Equal(File.ReadAllBytes(Path.Combine(Path.GetTempPath(), attachment[1])), Blob("err-" + attachment[0], attachment[1]));
+
+            var canceled = new UncaughtExceptionViewModel(new InvalidOperationException(message), null, errorReporter);
+            canceled.SendReport();
+            canceled.CancelUpload();
+            Assert.True(await Eventually(() => !canceled.IsBusySending));
+            Assert.Equal("Canceled", canceled.SendStatus);
         }
 
         [Fact]

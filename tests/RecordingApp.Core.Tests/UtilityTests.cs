@@ -9,9 +9,11 @@ using RecordingApp.Core.Configuration;
 using RecordingApp.Core.DataModel.Entities;
 using RecordingApp.Core.ErrorHandling;
 using RecordingApp.Core.Integration.Serialization;
+using RecordingApp.Core.Recordings;
 using RecordingApp.Core.Repository.HttpServer;
 using RecordingApp.Core.Telemetry;
 using RecordingApp.Core.Utilities;
+using RecordingApp.Core.ViewModels;
 using Xunit;
 using Recording = RecordingApp.Core.Integration.Serialization.Recording;
 
@@ -47,6 +49,13 @@ namespace RecordingApp.Core.Tests
             Assert.Equal(3, reread.SelectedZoomLevel);
             Assert.False(reread.SelectedWhiteBalanceIsAuto);
             Assert.Equal("en", reread.SelectedLanguage);
+            Assert.Null(new SoftwareSettingsViewModel { SelectedLanguageCode = "xx" }.SelectedLanguageCode);
+        }
+
+        [Fact]
+        public void TheNoCameraDeviceOffersNoStillCapture()
+        {
+            Assert.False(VideoDevice.NullVideoDevice.IsStillCaptureSupported);
         }
 
         [Fact]

@@ -163,6 +163,9 @@ namespace Zenlero.Extensions
 					// our "other" queue
 					if (!sourceEnumerator.MoveNext())
 					{
+						// The source is used up, so its enumerator is released; MoveNext on it keeps
+						// answering false for the other side.
+						sourceEnumerator.Dispose();
 						yield break;
 					}
 

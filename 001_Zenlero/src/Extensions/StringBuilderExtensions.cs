@@ -44,9 +44,13 @@ namespace Zenlero.Extensions
             if (text != null && text.Length > 0)
             {
                 // Each inner line break is followed by the indentation, so continuation lines line
-                // up with the first; level 0 skips this because the prefix would be empty.
+                // up with the first; a final line break is not, and level 0 skips this because the
+                // prefix would be empty.
                 if (text.Contains(Environment.NewLine) && indentionLevel > 0)
-                    text = text.Replace(Environment.NewLine, Environment.NewLine + indention.Repeat(indentionLevel));
+                {
+                    var body = text.EndsWith(Environment.NewLine) ? text.Substring(0, text.Length - Environment.NewLine.Length) : text;
+                    text = body.Replace(Environment.NewLine, Environment.NewLine + indention.Repeat(indentionLevel)) + text.Substring(body.Length);
+                }
 
                 // Example: indentation "  ", level 2 and text "a" + newline + "b" give four
                 // spaces, "a", newline, four spaces, "b", then the line break below; a null

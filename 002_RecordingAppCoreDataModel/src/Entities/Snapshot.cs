@@ -52,7 +52,8 @@ namespace RecordingApp.Core.DataModel.Entities
 				{
 					using (var image = Image.FromStream(fileStream, false, false))
 					{
-						bitmap = new Bitmap(image.GetThumbnailImage(width, height, null, new IntPtr()));
+						using (var thumbnail = image.GetThumbnailImage(width, height, null, new IntPtr()))
+							bitmap = new Bitmap(thumbnail);
 						fileStream.Close();
 					}
 				}

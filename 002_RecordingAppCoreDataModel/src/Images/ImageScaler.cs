@@ -9,6 +9,7 @@
 using System;
 using System.Drawing;
 using System.Drawing.Drawing2D;
+using System.Drawing.Imaging;
 
 namespace RecordingApp.Core.DataModel.Images
 {
@@ -51,8 +52,10 @@ namespace RecordingApp.Core.DataModel.Images
             // its width and height, so the drawn image reaches slightly past every edge of the
             // bitmap.
             destRect.Inflate(1, 1);
-            // The output keeps the source's pixel format.
-            var bitmap = new Bitmap(dstDims.Width, dstDims.Height, image.PixelFormat);
+            // The output keeps the source's pixel format, except that a palette-indexed one, which
+            // Graphics cannot draw into, becomes 32-bit ARGB.
+            var bitmap = new Bitmap(dstDims.Width, dstDims.Height,
+                (image.PixelFormat & PixelFormat.Indexed) != 0 ? PixelFormat.Format32bppArgb : image.PixelFormat);
 
             using (Graphics graphics = Graphics.FromImage(bitmap))
             {
