@@ -9,7 +9,7 @@ namespace RecordingApp.Core
 {
 	public class ResourceStrings
 	{
-		private static readonly ResourceManager resourceManager = new ResourceManager("RecordingApp.Core.src.Strings", typeof(ResourceStrings).Assembly);
+		private static readonly ResourceManager resourceManager = new ResourceManager("RecordingApp.Core.Strings", typeof(ResourceStrings).Assembly);
 
 		public string this[string key]
 		{
