@@ -23,8 +23,7 @@ namespace Zenlero
 				tmpCol--;
 				columnName = Convert.ToChar('A' + tmpCol % 26) + columnName;
 
-				// nasty cast
-				tmpCol = (int)(tmpCol / 26);
+				tmpCol = tmpCol / 26;
 			}
 
 			return columnName;

@@ -22,13 +22,12 @@ namespace Zenlero.Extensions
 		/// </summary>
 		public static void ForEach<T>(this IEnumerable<T> items, Action<T> action)
 		{
-			var list = items;
-			if (null == list)
+			if (null == items)
 			{
 				return;
 			}
 
-			foreach (var element in list)
+			foreach (var element in items)
 			{
 				action(element);
 			}
@@ -36,8 +35,7 @@ namespace Zenlero.Extensions
 
 		public static void ForEach<T>(this IEnumerable<T> items, Action<T, int> action)
 		{
-			var list = items;
-			if (null == list)
+			if (null == items)
 			{
 				return;
 			}
@@ -45,7 +43,7 @@ namespace Zenlero.Extensions
 			// The index starts at 0 and counts every element visited, so it matches the element's
 			// position in the sequence.
 			int index = 0;
-			foreach (var element in list)
+			foreach (var element in items)
 			{
 				action(element, index);
 				index++;
@@ -305,7 +303,7 @@ namespace Zenlero.Extensions
 			// Cast one of the arguments as a decimal to avoid integer division problems
 			// (since the compiler only recognizes that the division is of integers and does not realize
 			// that the result may not be an integer).
-			int partitionSize = (int)Math.Ceiling((decimal)source.Count() / (decimal)partitionCount);
+			int partitionSize = (int)Math.Ceiling((decimal)source.Count() / partitionCount);
 
 			// The last page might be smaller than partitionSize.
 			List<T> page = new List<T>(partitionSize);
