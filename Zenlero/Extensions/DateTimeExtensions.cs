@@ -47,23 +47,22 @@ namespace Zenlero.Extensions
 
             // Set when the year starts or ends on a Thursday, the only case where a week above 52
             // is kept; any other year turns it into week 1 of the next year.
-            bool isLeapYear = firstDayOfWeek == 4 || lastDayOfWeek == 4;
+            bool hasWeek53 = firstDayOfWeek == 4 || lastDayOfWeek == 4;
 
             // Example: 11 March 2007 in a year starting on Monday gives (70 - 7) / 7 = 9, and the
             // 7 leading days count as a week, so the result is 10.
             int weekNum = (int)Math.Ceiling((date.DayOfYear - fullDaysBeforeFirstWeek)/7.0);
-            int weekNumCalc = weekNum;
-            if (fullDaysBeforeFirstWeek >= 4) weekNumCalc++;
+            if (fullDaysBeforeFirstWeek >= 4) weekNum++;
 
-            if (weekNumCalc > 52 && isLeapYear == false)
-                weekNumCalc = 1;
+            if (weekNum > 52 && hasWeek53 == false)
+                weekNum = 1;
 
             // A week of 0 falls in the previous year's last week, found by recursing on that
             // year's 31 December.
-            if (weekNumCalc == 0)
-                weekNumCalc = new DateTime(date.Year - 1, 12, 31).GetWeekNumber();
+            if (weekNum == 0)
+                weekNum = new DateTime(date.Year - 1, 12, 31).GetWeekNumber();
 
-            return weekNumCalc;
+            return weekNum;
         }
     }
 }
