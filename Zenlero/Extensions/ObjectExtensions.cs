@@ -82,7 +82,6 @@ namespace Zenlero.Extensions
 		/// <example>
 		/// myObj.NullSafeSelectOrEmpty( x => x.CollectionProperty );
 		/// 
-		/// BLOCKQUOTE:
 		/// var dbParams = parameters.
 		/// 	NullSafeSelectOrEmpty(x => x
 		/// 		.Select(p => new SqlParameter(p.Key, p.Value))).
@@ -91,7 +90,6 @@ namespace Zenlero.Extensions
 		/// 				new SqlParameter { DbType = DbType.Int32, ParameterName = "@results", Direction = ParameterDirection.Output }
 		/// 	  		}
 		/// 		);
-		/// BLOCKQUOTE;
 		/// </example>
 		public static IEnumerable<TResultElement> NullSafeSelectOrEmpty<T, TResultElement>(this T obj, Func<T, IEnumerable<TResultElement>> selector) where T : class
 		{

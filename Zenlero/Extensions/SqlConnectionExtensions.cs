@@ -16,26 +16,24 @@ namespace Zenlero.Extensions
         /// </summary>
         /// <param name="connection">Connection to use (will be opened and closed if necessary, don't have to have <see cref="SqlCommand.Transaction"/> initialized)</param>
         /// <param name="sqlCommands">Commands to be executed in transaction</param>
-        #region BLOCKQUOTE
         /// <example>
         /// var procedure = new SqlCommand("dbo.myStoredProc");
         /// procedure.CommandType = CommandType.StoredProcedure;
-        /// :SKIP:procedure.Parameters.Add(...)
-        /// :SKIP:...
+        /// procedure.Parameters.Add(...)
+        /// ...
         /// 
         /// var update = new SqlCommand("update anyTable set anyProperty = @anyValue");
-        /// :SKIP:update.Parameters.Add(...)
-        /// :SKIP:...
+        /// update.Parameters.Add(...)
+        /// ...
         /// 
         /// var insert = new SqlCommand("insert into anyTable (anyProperty, x, y) values (@anyValue, @x, @y)";
-        /// :SKIP:insert.Parameters.Add(...)
-        /// :SKIP:...
+        /// insert.Parameters.Add(...)
+        /// ...
         /// 
-        /// :SKIP:SqlConnection connection = ...
-        /// :SKIP:...
+        /// SqlConnection connection = ...
+        /// ...
         /// 
         /// connection.DoTransaction(procedure, update, insert);
-        #endregion
         /// </example>
         public static void DoTransaction(this SqlConnection connection, params SqlCommand[] sqlCommands)
         {   
