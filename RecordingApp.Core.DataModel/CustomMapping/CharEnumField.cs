@@ -56,8 +56,8 @@ namespace RecordingApp.Core.DataModel.CustomMapping
 
 		public void NullSafeSet(IDbCommand cmd, object value, int index)
 		{
-			var type = (char) enumToChar[(T) value];
-			NHibernateUtil.Character.NullSafeSet(cmd, type, index);
+			var letter = enumToChar[(T) value];
+			NHibernateUtil.Character.NullSafeSet(cmd, letter, index);
 		}
 
 		/// <summary>
