@@ -177,8 +177,8 @@ namespace RecordingApp.Core.DataModel.Images
 
         private static void CalculateScalingFactors(Size sourceSize, Size destinationSize, out double widthFactor, out double heightFactor)
         {
-            widthFactor = (double)destinationSize.Width / (double)sourceSize.Width;
-            heightFactor = (double)destinationSize.Height / (double)sourceSize.Height;
+            widthFactor = (double)destinationSize.Width / sourceSize.Width;
+            heightFactor = (double)destinationSize.Height / sourceSize.Height;
         }
 
         private static void DetermineScaleDirectionForFill(Size sourceSize, Size destinationSize,
