@@ -12,7 +12,7 @@ using System.Windows;
 using System.Windows.Forms;
 using Caliburn.Micro;
 using RecordingApp.Core.Telemetry;
-using RecordingApp.DataModel.Annotations;
+using RecordingApp.Core.Annotations;
 using MessageBox = System.Windows.MessageBox;
 using Screen = Caliburn.Micro.Screen;
 
